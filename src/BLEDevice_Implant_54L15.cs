@@ -45,7 +45,7 @@ namespace ImplantController
         public void ReadNotificationRecieved(GattCharacteristic sender, GattValueChangedEventArgs eventArgs)
         {
 
-            var data_r = DataReader.FromBuffer(eventArgs.CharacteristicValue);
+            var data_r = Windows.Storage.Streams.DataReader.FromBuffer(eventArgs.CharacteristicValue);
             Byte[] data = new Byte[eventArgs.CharacteristicValue.Length];
             data_r.ReadBytes(data);
             Console.WriteLine(String.Format("{0}", data.Length));

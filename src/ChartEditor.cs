@@ -19,16 +19,14 @@ namespace ImplantController
         {
             for (var i = 0; i < num_channels; i++)
             {
-                // Grid lines are switched on when hide_lines is true, because the setting is
-                // assigned straight to Enabled.
-                chart.ChartAreas[i].AxisX.MajorGrid.Enabled = Properties.Settings.Default.hide_lines;
-                chart.ChartAreas[i].AxisX2.MajorGrid.Enabled = Properties.Settings.Default.hide_lines;
-                chart.ChartAreas[i].AxisY.MajorGrid.Enabled = Properties.Settings.Default.hide_lines;
-                chart.ChartAreas[i].AxisY2.MajorGrid.Enabled = Properties.Settings.Default.hide_lines;
-                chart.ChartAreas[i].AxisX.MinorGrid.Enabled = Properties.Settings.Default.hide_lines;
-                chart.ChartAreas[i].AxisX2.MinorGrid.Enabled = Properties.Settings.Default.hide_lines;
-                chart.ChartAreas[i].AxisY.MinorGrid.Enabled = Properties.Settings.Default.hide_lines;
-                chart.ChartAreas[i].AxisY2.MinorGrid.Enabled = Properties.Settings.Default.hide_lines;
+                chart.ChartAreas[i].AxisX.MajorGrid.Enabled = !Properties.Settings.Default.hide_lines;
+                chart.ChartAreas[i].AxisX2.MajorGrid.Enabled = !Properties.Settings.Default.hide_lines;
+                chart.ChartAreas[i].AxisY.MajorGrid.Enabled = !Properties.Settings.Default.hide_lines;
+                chart.ChartAreas[i].AxisY2.MajorGrid.Enabled = !Properties.Settings.Default.hide_lines;
+                chart.ChartAreas[i].AxisX.MinorGrid.Enabled = !Properties.Settings.Default.hide_lines;
+                chart.ChartAreas[i].AxisX2.MinorGrid.Enabled = !Properties.Settings.Default.hide_lines;
+                chart.ChartAreas[i].AxisY.MinorGrid.Enabled = !Properties.Settings.Default.hide_lines;
+                chart.ChartAreas[i].AxisY2.MinorGrid.Enabled = !Properties.Settings.Default.hide_lines;
                 chart.ChartAreas[i].AxisX.TitleFont = new Font("Trebuchet MS", Properties.Settings.Default.chart_font_size2, FontStyle.Regular);
                 chart.ChartAreas[i].AxisY.TitleFont = new Font("Trebuchet MS", Properties.Settings.Default.chart_font_size2, FontStyle.Regular);
                 chart.ChartAreas[i].AxisY.TitleForeColor = Properties.Settings.Default.current_color;

@@ -43,7 +43,7 @@ namespace ImplantController
                 var result = await characteristic.ReadValueAsync(Windows.Devices.Bluetooth.BluetoothCacheMode.Uncached);
                 IBuffer buffer = result.Value;
                 byte[] bytes = new byte[buffer.Length];
-                DataReader reader = DataReader.FromBuffer(buffer);
+                Windows.Storage.Streams.DataReader reader = Windows.Storage.Streams.DataReader.FromBuffer(buffer);
                 reader.ReadBytes(bytes);
 
                 object value;

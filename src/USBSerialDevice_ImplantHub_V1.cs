@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Threading.Tasks;
-using Windows.ApplicationModel.VoiceCommands;
 
 namespace ImplantController
 {
@@ -98,9 +97,8 @@ namespace ImplantController
 
                 connected = true;
 
-                // Starts at 0, so the loop below creates no data entries. decodeData and
-                // sendSupermode then index an empty list and take their catch or failure paths.
-                channel_number = 0;
+                // our default value should be our maximum possible value
+                channel_number = 18;
 
                 // Data Initialization
                 data = new List<CommunicationData>();
@@ -199,8 +197,8 @@ namespace ImplantController
             try
             {
                 if (!is_connected()) return return_values.FAIL;
-                // Text command sent on the binary link; data[channel] throws for the empty list
-                // made in connect, and the catch reports FAIL after the write.
+                // Text command sent on the binary link; a channel past the data list throws, and the
+                // catch reports FAIL after the write.
                 string command = $"SUPERMODE:{channel}:{(state == supermode_state.ON ? "ON" : "OFF")}\n";
                 serialPort.WriteLine(command);
                 CommunicationData c = data[channel];
@@ -255,8 +253,8 @@ namespace ImplantController
                 catch (Exception ex)
                 {
                     Console.WriteLine($"Error decoding data at index {RecDataPosition}: {ex.Message}");
-                    // When data is empty this indexing throws out of the catch block, and readData
-                    // reports FAIL.
+                    // Indexing past data here throws out of the catch block, and readData reports
+                    // FAIL.
                     CommunicationData c = data[DataPosition];
                     c.voltage = 0;
                     c.current = (float)0;
