@@ -97,7 +97,6 @@ namespace ImplantController
 
                 connected = true;
 
-                // our default value should be our maximum possible value
                 channel_number = 18;
 
                 // Data Initialization

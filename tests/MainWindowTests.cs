@@ -55,7 +55,7 @@ namespace ImplantController.Tests
         }
 
         [Fact]
-        public void BleImplant_ScanConnectSendNotificationsDisconnect()
+        public void BleImplant_ScanConnectSendSupermodeNotificationsDisconnect()
         {
             Ui.BleDevices("Implant1 " + Ui.Frame(3, 25, 1500, 100000, 1, 0), "Other", "Implant1 " + Ui.Frame(3, 25, 1500, 100000, 1, 0));
             Ui.Run(() =>
@@ -76,6 +76,8 @@ namespace ImplantController.Tests
                 int focus = output.IndexOf("Implant1 e9ea0005-e19b-482d-9293-c7907585fc48 <- 01000000");
                 int level = output.IndexOf("Implant1 e9ea0003-e19b-482d-9293-c7907585fc48 <- FA000000");
                 Assert.True(focus >= 0 && level > focus, output);
+                Ui.Find<ComboBox>(form, "supermodeBox").SelectedIndex = (int)supermode_state.ON;
+                Assert.Contains("Implant1 e9ea0007-e19b-482d-9293-c7907585fc48 <- 01000000", Ui.Output(() => Ui.Click(form, "supermodeButton")));
 
                 var grid = LiveData(form);
                 Ui.WaitFor(() => grid.Rows.Count > 0 && Row(grid, 0)[1] == "1500.00");
