@@ -223,15 +223,16 @@ namespace ImplantController
                 {
                     task.endTask();
                     task = g.task_list.GetCurrentTask();
+                    showTasks();
                 }
                 if (task != null && !task.hasTaskStarted() && elapsed >= (TimeSpan)task.startTime)
                 {
                     task.startTask(task.startTime);
+                    showTasks();
                     foreach (int n in g.device_array)
                         await device.sendData(task.value, task.focus, (supermode_state)supermodeBox.SelectedIndex, n - 1);
                 }
             }
-            showTasks();
         }
     }
 }
