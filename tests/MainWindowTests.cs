@@ -10,7 +10,7 @@ namespace ImplantController.Tests
     /// </summary>
     public class MainWindowTests
     {
-        static Form1 Open(string deviceType)
+        internal static Form1 Open(string deviceType)
         {
             var form = new Form1();
             form.Show();
@@ -18,7 +18,7 @@ namespace ImplantController.Tests
             return form;
         }
 
-        static void Connect(Form1 form, string name)
+        internal static void Connect(Form1 form, string name)
         {
             Ui.Find<ComboBox>(form, "deviceBox").Text = name;
             Ui.Click(form, "connectButton");

@@ -22,12 +22,9 @@ namespace ImplantController.Tests
             using (var device = new SerialDevice("1,1,0,1", "2,2,0,2", "3,3,0,3"))
                 Ui.Run(() =>
                 {
-                    var form = new Form1();
-                    form.Show();
-                    Ui.Find<ComboBox>(form, "deviceTypeBox").SelectedItem = "USBSerialDevice_Multichannel_V2";
+                    var form = MainWindowTests.Open("USBSerialDevice_Multichannel_V2");
                     Ui.Click(form, "scanButton");
-                    Ui.Find<ComboBox>(form, "deviceBox").Text = SerialDevice.Port;
-                    Ui.Click(form, "connectButton");
+                    MainWindowTests.Connect(form, SerialDevice.Port);
                     Assert.Equal("Pair", ((Group)Ui.Find<ComboBox>(form, "groupBox").SelectedItem).name);
 
                     foreach (var (value, focus) in new[] { (100, focus_type.VOLTAGE), (200, focus_type.CURRENT) })
