@@ -118,6 +118,7 @@ namespace ImplantController
                 {
                     GattReadResult result = await outvalCharacteristic.ReadValueAsync(BluetoothCacheMode.Uncached);
                     IBuffer buffer = result.Value;
+                    if (buffer == null) return 0;
                     byte[] data = new byte[buffer.Length];
                     DataReader.FromBuffer(buffer).ReadBytes(data);
                     string s = "";
@@ -179,6 +180,7 @@ namespace ImplantController
                 {
                     GattReadResult result = await signCharacteristic.ReadValueAsync(BluetoothCacheMode.Uncached);
                     IBuffer buffer = result.Value;
+                    if (buffer == null) return 0;
                     byte[] data = new byte[buffer.Length];
                     DataReader.FromBuffer(buffer).ReadBytes(data);
                     string s = "";
@@ -189,6 +191,7 @@ namespace ImplantController
                 {
                     GattReadResult result = await voltageCharacteristic.ReadValueAsync(BluetoothCacheMode.Uncached);
                     IBuffer buffer = result.Value;
+                    if (buffer == null) return 0;
                     byte[] data = new byte[buffer.Length];
                     DataReader.FromBuffer(buffer).ReadBytes(data);
                     string s = "";
@@ -269,6 +272,8 @@ namespace ImplantController
         /// </summary>
         async public void write_scheduled_task(int x, int y)
         {
+            // Skipped when no device is connected, as the other writes are.
+            if (device == null) return;
             DataWriter dataWriter = new DataWriter();
             dataWriter.WriteInt32(x);
             IBuffer toWrite = BitConverter.GetBytes(x).AsBuffer();
@@ -288,7 +293,7 @@ namespace ImplantController
             var currentCharacteristicUuid = new Guid("e9ea0003-e19b-482d-9293-c7907585fc48");
             var voltageCharacteristicUuid = new Guid("e9ea0004-e19b-482d-9293-c7907585fc48");
             var writeCharacteristicUuid = new Guid("e9ea0002-e19b-482d-9293-c7907585fc48");
-            var resistanceCharacteristicUuid = new Guid("e9ea0006-e19b-482d-9293-c7907585fc48");
+            var resistanceCharacteristicUuid = new Guid("e9ea0007-e19b-482d-9293-c7907585fc48");
             var focusCharacteristicUuid = new Guid("e9ea0005-e19b-482d-9293-c7907585fc48");
             var schedulerCharacteristicUuid = new Guid("e9ea0006-e19b-482d-9293-c7907585fc48");
             var outvalCharacteristicUuid = new Guid("e9ea0008-e19b-482d-9293-c7907585fc48");
@@ -296,17 +301,19 @@ namespace ImplantController
             var deviceSelectorCharacteristicUuid = new Guid("e9ea0011-e19b-482d-9293-c7907585fc48");
             try
             {
-                // The device is reopened from its Id instead of reusing selected_dev. The field
-                // device is set before any lookup, so later reads and writes see it as connected
-                // even if a characteristic lookup fails.
+                // The device is reopened from its Id instead of reusing selected_dev, after the one
+                // held from an earlier call is closed. The field device is set before any lookup,
+                // so later reads and writes see it as connected even if a characteristic lookup
+                // fails.
+                device?.Dispose();
                 device = await BluetoothLEDevice.FromIdAsync(selected_dev.DeviceInformation.Id);
                 // Uncached forces a fresh GATT discovery, so services the implant has changed are
                 // not served from the Windows cache.
                 GattDeviceServicesResult result = await device.GetGattServicesAsync(BluetoothCacheMode.Uncached);
 
                 // Only the first service with the control UUID is used. Err codes identify which
-                // lookup failed: 1 means the service is missing and 2 to 9 mean a characteristic
-                // is missing.
+                // lookup failed: 1 means the service is missing, 2 to 10 mean a characteristic
+                // is missing, and -1 means the device could not be opened or discovered.
                 var service = result.Services.FirstOrDefault(c => c.Uuid == serviceUuid);
                 if (service == null)
                 {
@@ -374,7 +381,7 @@ namespace ImplantController
                         deviceSelectorCharacteristic = characteristicsResult.Characteristics.FirstOrDefault(c => c.Uuid == deviceSelectorCharacteristicUuid);
                         if (deviceSelectorCharacteristic == null)
                         {
-                            err = 9;
+                            err = 10;
                             return;
                         }
 
@@ -393,6 +400,7 @@ namespace ImplantController
             }
             catch (Exception e)
             {
+                err = -1;
                 MessageBox.Show(e.ToString());
             }
         }

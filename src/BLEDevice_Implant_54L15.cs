@@ -96,7 +96,8 @@ namespace ImplantController
                 // Sent as a four-byte int from BitConverter, 1 for ON and 0 otherwise.
                 var cur = state == supermode_state.ON ? 1 : 0;
                 var buffer = BitConverter.GetBytes(cur).AsBuffer();
-                await supermodeCharacteristic.send(buffer);
+                if (await supermodeCharacteristic.send(buffer) != return_values.SUCCESS)
+                    return return_values.FAIL;
                 return return_values.SUCCESS;
             }
             catch (Exception ex)
@@ -116,7 +117,8 @@ namespace ImplantController
                 // Four-byte int: 1 selects voltage regulation, 0 the other target.
                 var foc = focus == focus_type.VOLTAGE ? 1 : 0;
                 var buffer = BitConverter.GetBytes(foc).AsBuffer();
-                await focusCharacteristic.send(buffer);
+                if (await focusCharacteristic.send(buffer) != return_values.SUCCESS)
+                    return return_values.FAIL;
                 return return_values.SUCCESS;
             }
             catch (Exception ex)
@@ -167,8 +169,11 @@ namespace ImplantController
             {
                 devicename = name;
                 // Stored before the lookup, so later reconnect attempts reuse this name even if
-                // this attempt fails.
-                device = await BluetoothLEDevice.FromIdAsync(scanned_devices[name].DeviceInformation.Id);
+                // this attempt fails. A device held from an earlier connect is closed first.
+                device?.Dispose();
+                string id;
+                lock (scanned_devices) id = scanned_devices[name].DeviceInformation.Id;
+                device = await BluetoothLEDevice.FromIdAsync(id);
 
                 service = new CommService();
                 channel_number = 1;
@@ -195,6 +200,8 @@ namespace ImplantController
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                // A device that could not be set up does not count as connected.
+                device = null;
                 return return_values.FAIL;
             }
             return return_values.SUCCESS;
@@ -226,8 +233,8 @@ namespace ImplantController
         {
             try
             {
-                // Only drops the reference; the BluetoothLEDevice is not disposed and the handler
-                // stays attached.
+                // Closing the BluetoothLEDevice ends the link and its notifications.
+                device?.Dispose();
                 device = null;
             }
             catch (Exception ex)
@@ -240,22 +247,29 @@ namespace ImplantController
 
         async void OnAdvertisementReceived(BluetoothLEAdvertisementWatcher sender, BluetoothLEAdvertisementReceivedEventArgs args)
         {
-            // Advertisements without a readable name are skipped, and a repeated name overwrites
-            // the earlier entry in the dictionary.
+            // Advertisements without a readable name are skipped and closed, and a repeated name
+            // closes and overwrites the earlier entry in the dictionary. Advertisements arrive on
+            // several threads, so the dictionary is locked.
             var foundDevice = await BluetoothLEDevice.FromBluetoothAddressAsync(args.BluetoothAddress);
             if (foundDevice != null)
             {
                 if (!string.IsNullOrEmpty(foundDevice.Name)){
-                    scanned_devices[foundDevice.Name] = foundDevice;
+                    lock (scanned_devices)
+                    {
+                        if (scanned_devices.TryGetValue(foundDevice.Name, out var earlier)) earlier.Dispose();
+                        scanned_devices[foundDevice.Name] = foundDevice;
+                    }
                     DeviceScanned?.Invoke(foundDevice.Name);
                 }
+                else foundDevice.Dispose();
             }
         }
 
         public override void scan()
         {
-            // Each call adds another handler, so scanning twice raises DeviceScanned twice per
+            // The handler is removed first, so scanning twice raises DeviceScanned once per
             // advertisement.
+            watcher.Received -= OnAdvertisementReceived;
             watcher.Received += OnAdvertisementReceived;
             watcher.Start();
         }

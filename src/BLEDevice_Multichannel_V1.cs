@@ -64,7 +64,8 @@ namespace ImplantController
 
                 // Convert the supermode state to bytes and send it
                 IBuffer superModeState = BitConverter.GetBytes(i).AsBuffer();
-                await supermodeCharacteristic.send(superModeState);
+                if (await supermodeCharacteristic.send(superModeState) != return_values.SUCCESS)
+                    return return_values.FAIL;
 
                 return return_values.SUCCESS;
             }
@@ -85,7 +86,8 @@ namespace ImplantController
 
                 // Convert the focus state to bytes and send it
                 IBuffer superModeState = BitConverter.GetBytes(i).AsBuffer();
-                await focusCharacteristic.send(superModeState);
+                if (await focusCharacteristic.send(superModeState) != return_values.SUCCESS)
+                    return return_values.FAIL;
 
                 return return_values.SUCCESS;
             }
@@ -121,8 +123,11 @@ namespace ImplantController
             {
                 devicename = name;
                 // Throws KeyNotFoundException when the name was not collected by a scan, which is
-                // reported as FAIL.
-                device = await BluetoothLEDevice.FromIdAsync(scanned_devices[name].DeviceInformation.Id);
+                // reported as FAIL. A device held from an earlier connect is closed first.
+                device?.Dispose();
+                string id;
+                lock (scanned_devices) id = scanned_devices[name].DeviceInformation.Id;
+                device = await BluetoothLEDevice.FromIdAsync(id);
 
                 service = new CommService();
                 await service.init(device, new Guid("e9ea0001-e19b-482d-9293-c7907585fc48"));
@@ -146,6 +151,7 @@ namespace ImplantController
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                device = null; // A device that could not be set up does not count as connected
                 return return_values.FAIL; // Connection failed
             }
         }
@@ -167,6 +173,7 @@ namespace ImplantController
         {
             try
             {
+                device?.Dispose(); // Close the link
                 device = null; // Reset the device
             }
             catch (Exception ex)
@@ -180,25 +187,32 @@ namespace ImplantController
         /// <summary>
         /// async void: exceptions thrown here are not returned to the caller. The parameter device
         /// shadows the field, so received advertisements never change the connection.
+        /// Advertisements arrive on several threads, so the dictionary is locked.
         /// </summary>
         private async void OnAdvertisementReceived(BluetoothLEAdvertisementWatcher sender, BluetoothLEAdvertisementReceivedEventArgs args)
         {
             var device = await BluetoothLEDevice.FromBluetoothAddressAsync(args.BluetoothAddress);
             if (device != null && !string.IsNullOrEmpty(device.Name))
             {
-                // A later advertisement with the same name replaces the earlier entry, so the
-                // event can fire many times for one device.
-                scanned_devices[device.Name] = device;
+                // A later advertisement with the same name closes and replaces the earlier entry,
+                // so the event can fire many times for one device.
+                lock (scanned_devices)
+                {
+                    if (scanned_devices.TryGetValue(device.Name, out var earlier)) earlier.Dispose();
+                    scanned_devices[device.Name] = device;
+                }
                 DeviceScanned?.Invoke(device.Name);
             }
+            else device?.Dispose();
         }
 
 
         // Scans for nearby BLE devices
         public override void scan()
         {
-            // The handler is added on every call, so calling scan() twice without a new instance
-            // delivers each advertisement twice.
+            // The handler is removed first, so calling scan() twice delivers each advertisement
+            // once.
+            watcher.Received -= OnAdvertisementReceived;
             watcher.Received += OnAdvertisementReceived;
             watcher.Start();
         }

@@ -21,7 +21,7 @@ namespace ImplantController
             {
                 characteristic.ValueChanged += notifFunction;
                 // Not awaited, so the constructor returns before the descriptor write finishes and
-                // a failure surfaces only on the async void path, not to the caller.
+                // a failure is only written to the console, not reported to the caller.
                 EnableNotificationsAsync();
             }
         }
@@ -33,7 +33,7 @@ namespace ImplantController
             );
 
             if (status != GattCommunicationStatus.Success)
-                throw new Exception("Failed to enable notifications.");
+                Console.WriteLine("Failed to enable notifications.");
         }
 
         public async Task<T> read<T>()
@@ -63,21 +63,20 @@ namespace ImplantController
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
-                // Any failure, including an unsupported type, yields zero boxed as int; the cast
-                // succeeds only when T is int.
-                return (T)(object)0; // Default return value
+                // Any failure, including an unsupported type, yields the type's zero.
+                return default(T); // Default return value
             }
         }
 
         /// <summary>
-        /// Reports FAIL only when the write throws; a non-success status returned by the write is
-        /// not inspected.
+        /// Reports FAIL when the write throws or returns a status other than Success.
         /// </summary>
         public async Task<return_values> send(IBuffer value)
         {
             try
             {
-                await characteristic.WriteValueAsync(value);
+                if (await characteristic.WriteValueAsync(value) != GattCommunicationStatus.Success)
+                    return return_values.FAIL;
             }
             catch (Exception ex)
             {

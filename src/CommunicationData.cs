@@ -63,7 +63,7 @@ namespace ImplantController
         public override CustomTimeSpan Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
         {
             string timeSpanString = reader.GetString();
-            if (TimeSpan.TryParse(timeSpanString, out TimeSpan timeSpan))
+            if (CustomTimeSpan.TryParse(timeSpanString, out TimeSpan timeSpan))
             {
                 return new CustomTimeSpan(timeSpan);
             }
@@ -96,17 +96,30 @@ namespace ImplantController
         }
 
         /// <summary>
-        /// Uses TimeSpan.TryParse with the current culture. A value of 24 or more in the hours
-        /// field of "hh:mm:ss" does not parse, so a string written by ToString may fail to read
-        /// back.
+        /// Uses TryParse below, so every string written by ToString reads back.
         /// </summary>
         public static CustomTimeSpan Parse(string s)
         {
-            if (TimeSpan.TryParse(s, out TimeSpan ts))
+            if (TryParse(s, out TimeSpan ts))
             {
                 return new CustomTimeSpan(ts);
             }
             throw new FormatException($"Invalid TimeSpan format: {s}");
+        }
+
+        /// <summary>
+        /// TimeSpan.TryParse with the current culture, except that "hh:mm:ss" with 24 or more hours,
+        /// as ToString writes a day or more, is read as that many hours.
+        /// </summary>
+        public static bool TryParse(string s, out TimeSpan ts)
+        {
+            string[] parts = (s ?? "").Split(':');
+            if (parts.Length == 3 && int.TryParse(parts[0], out int hours) && hours > 23 && TimeSpan.TryParse("0:" + parts[1] + ":" + parts[2], out ts))
+            {
+                ts += TimeSpan.FromHours(hours);
+                return true;
+            }
+            return TimeSpan.TryParse(s, out ts);
         }
 
         public static implicit operator CustomTimeSpan(TimeSpan t)

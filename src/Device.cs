@@ -135,14 +135,16 @@ namespace ImplantController
         public override bool connect_dev(string device_name, datahandler_function data_handler, bool test, datahandler_function_BT dH)
         {
             bool result = true;
+            bluetoothClient.Close();
             bluetoothClient = new BluetoothClient();
             // Throws if no discovered device has this name, so scan_devices must run first.
             BluetoothDeviceInfo dv = devInfoList.Single(s => s.DeviceName == device_name);
+            // A failed pairing is reported as false, and no connection is started.
             if (!dv.Authenticated)
                 result = BluetoothSecurity.PairRequest(dv.DeviceAddress, "123456");
-            if (!test)
+            if (!test && result)
                 bluetoothClient.BeginConnect(dv.DeviceAddress, dv.InstalledServices.ElementAt(0), new AsyncCallback(dH), bluetoothClient);
-            return true;
+            return result;
         }
 
         public override bool is_connected()

@@ -43,9 +43,9 @@ namespace ImplantController
 
         private void updateGroups()
         {
-            // The file must exist and hold a JSON array of objects with "name" and "device_array";
-            // a missing file or a null array throws, since nothing here catches it.
-            List<group> availableGroups = JsonConvert.DeserializeObject<List<group>>(File.ReadAllText("Settings\\groups.json"));
+            // The file holds a JSON array of objects with "name" and "device_array"; a missing or
+            // empty file gives no groups.
+            List<group> availableGroups = (File.Exists("Settings/groups.json") ? JsonConvert.DeserializeObject<List<group>>(File.ReadAllText("Settings/groups.json")) : null) ?? new List<group>();
 
             // BeginUpdate and EndUpdate keep the tree from redrawing once per added node during
             // the load.
@@ -62,7 +62,7 @@ namespace ImplantController
 
                 //This bit will actively keep our group numbering up to date.
                 if (Regex.IsMatch(g.name, "Group [0-9]+"))
-                    lastGroupNumber = int.Parse(g.name.Split(' ').Last());
+                    lastGroupNumber = Math.Max(lastGroupNumber, int.Parse(g.name.Split(' ').Last()));
             }
 
             this.treeView1.EndUpdate();
@@ -105,8 +105,8 @@ namespace ImplantController
 
         private void addGroup_Click(object sender, EventArgs e)
         {
-            // The counter is incremented before use, so after loading "Group 3" the next group is
-            // "Group 4"; it never checks whether that name already exists.
+            // The counter is incremented before use, so after loading "Group 5" and "Group 3" the
+            // next group is "Group 6"; it never checks whether that name already exists.
             var newGroup = new TreeNode("Group " + (++lastGroupNumber).ToString());
             treeView1.Nodes.Add(newGroup);
         }

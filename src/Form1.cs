@@ -38,7 +38,7 @@ namespace ImplantController
 
         void loadGroups()
         {
-            groups = JsonConvert.DeserializeObject<List<Group>>(File.ReadAllText("Settings\\groups.json"));
+            groups = (File.Exists("Settings/groups.json") ? JsonConvert.DeserializeObject<List<Group>>(File.ReadAllText("Settings/groups.json")) : null) ?? new List<Group>();
             groupBox.Items.Clear();
             groupBox.Items.AddRange(groups.ToArray());
             if (groups.Count > 0)

@@ -143,6 +143,8 @@ namespace ImplantController
             {
                 components.Dispose();
             }
+            // A closed window stops its ticker, so nothing reads the main chart for it any more.
+            if (disposing) writeTimer?.Dispose();
             base.Dispose(disposing);
         }
 

@@ -39,7 +39,7 @@ namespace ImplantController
             XmlNode node = doc.DocumentElement.SelectSingleNode("/Data");
             foreach (XmlNode xn in node.ChildNodes)
             {
-                var node_to_add = new TreeNode(xn.Name);
+                var node_to_add = new TreeNode(XmlConvert.DecodeName(xn.Name));
 
                 //For each child..
                 foreach (XmlNode child_xn in xn.ChildNodes)
@@ -173,18 +173,18 @@ namespace ImplantController
             //For each first-tier node;
             foreach (TreeNode base_node in treeView1.Nodes)
             {
-                //Open a tag
-                xmlStuff += "<" + base_node.Text + ">";
+                //Open a tag, its name encoded so that spaces and other characters stay valid XML
+                xmlStuff += "<" + XmlConvert.EncodeName(base_node.Text) + ">";
 
                 //For each second-tier node;
                 foreach (TreeNode child_node in base_node.Nodes)
                 {
-                    //Write an enclosed data point
-                    xmlStuff += "<DataPoint>" + child_node.Text + "</DataPoint>";
+                    //Write an enclosed data point, its markup characters escaped
+                    xmlStuff += "<DataPoint>" + System.Security.SecurityElement.Escape(child_node.Text) + "</DataPoint>";
                 }
 
                 //close the opened tag
-                xmlStuff += "</" + base_node.Text + ">";
+                xmlStuff += "</" + XmlConvert.EncodeName(base_node.Text) + ">";
             }
 
             //Close the top-most tag.

@@ -63,7 +63,8 @@ namespace ImplantController
 
         /// <summary>
         /// This writes the 19 fields joined by ", " in the same order that FromString reads them,
-        /// so reordering a property here breaks round-tripping.
+        /// so reordering a property here breaks round-tripping. Numbers are written in the
+        /// invariant culture, as FromString reads them.
         /// </summary>
         public override string ToString()
         {
@@ -91,7 +92,7 @@ namespace ImplantController
                   SConc,
                   TConc,
                   NumChannels,
-                    }));
+                    }.Select(v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture))));
         } 
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace ImplantController
 
                 lines = lines.Skip(2).ToArray(); //Skips the pump data and the "Flow_(enum type)" line
 
-                Console.WriteLine("First line: " + lines[0]);
+                Console.WriteLine("First line: " + lines.FirstOrDefault());
 
                 int linecounter = 0;
                 

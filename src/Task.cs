@@ -22,8 +22,8 @@ namespace ImplantController
         public string groupName { get; set; } = string.Empty;
 
         /// <summary>
-        /// This copy constructor leaves hasEnded at false, so a copy of an ended task counts as
-        /// unfinished.
+        /// The copy keeps the started and ended state, so a copy of an ended task counts as
+        /// finished.
         /// </summary>
         public Task(Task t) //getmethod for clone()
         {
@@ -31,6 +31,7 @@ namespace ImplantController
             startTime = t.startTime;
             endTime = t.endTime;
             hasStarted = t.hasStarted;
+            hasEnded = t.hasEnded;
             value = t.value;
             focus = t.focus;
             groupName = t.groupName;

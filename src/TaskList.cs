@@ -49,7 +49,7 @@ namespace ImplantController
         }
 
         /// <summary>
-        /// An index out of range is ignored, and the stored copy loses the ended state, as the copy
+        /// An index out of range is ignored, and the stored copy keeps the ended state, as the copy
         /// constructor describes.
         /// </summary>
         public void setItem(int index, Task t) { //index and task you want to change
@@ -59,7 +59,7 @@ namespace ImplantController
         }
 
         /// <summary>
-        /// The list must not be empty, and the returned copy has hasEnded set to false.
+        /// The list must not be empty, and the returned copy keeps the ended state.
         /// </summary>
         public Task popTask() {
             Task t = new Task(tasks[0]);

@@ -62,26 +62,28 @@ namespace ImplantController
             int NumBytesSame = 0; // Zähler für wie oft die Anzahl der Bytes gleich bleibt
 
 
-            // Spins with no sleep and no exit other than enough bytes arriving; the "same count"
-            // counter has no effect.
+            // Polls every 10 ms and gives up with what has arrived once the count has stayed the same
+            // for about a second, so a silent device returns an empty or short buffer.
             while (serialPort.BytesToRead < numBytes)
             {
                 Console.WriteLine($"Waiting for {numBytes} bytes, currently {serialPort.BytesToRead} bytes available.");
                 if (oldBytes == serialPort.BytesToRead)
                 {
                     NumBytesSame++;
+                    if (NumBytesSame > 100) break;
                 }
                 else
                 {
                     NumBytesSame = 0;
                 }
                 oldBytes = serialPort.BytesToRead;
+                System.Threading.Thread.Sleep(10);
             }
 
             // May return more than numBytes when extra bytes are already buffered.
             int availableBytes = serialPort.BytesToRead;
             byte[] buffer = new byte[availableBytes]; // Dynamic buffer based on available bytes
-            serialPort.Read(buffer, 0, availableBytes); // Read the available bytes into the buffer
+            if (availableBytes > 0) serialPort.Read(buffer, 0, availableBytes); // Read the available bytes into the buffer
 
             return buffer; // Return the buffer with the bytes that were available
         }
@@ -125,6 +127,7 @@ namespace ImplantController
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                serialPort?.Close();
                 connected = false;
                 return return_values.FAIL;
             }
@@ -283,7 +286,7 @@ namespace ImplantController
                         serialPort.Write(combinedBytes, 0, combinedBytes.Length);
                     }
                 }
-                // Blocks until 29 bytes arrive; a shorter reply never returns.
+                // Waits for 29 bytes; a device that stays silent gives an empty buffer.
                 byte[] buffer = awaitData(29);
                 if (buffer.Length == 0)
                 {

@@ -68,27 +68,29 @@ namespace ImplantController
             int NumBytesSame = 0; // Zähler für wie oft die Anzahl der Bytes gleich bleibt
 
 
-            // Busy-waits with no delay and no timeout. The NumBytesSame counter is tracked but
-            // never stops the loop, so a silent device blocks the caller forever.
+            // Polls every 10 ms and gives up with what has arrived once the count has stayed the same
+            // for about a second, so a silent device returns an empty or short buffer.
             while (serialPort.BytesToRead < numBytes)
             {
                 Console.WriteLine($"Waiting for {numBytes} bytes, currently {serialPort.BytesToRead} bytes available.");
                 if (oldBytes == serialPort.BytesToRead)
                 {
                     NumBytesSame++;
+                    if (NumBytesSame > 100) break;
                 }
                 else
                 {
                     NumBytesSame = 0;
                 }
                 oldBytes = serialPort.BytesToRead;
+                System.Threading.Thread.Sleep(10);
             }
 
             // Takes everything buffered, which can be more than numBytes, so callers must accept
             // longer arrays.
             int availableBytes = serialPort.BytesToRead;
             byte[] buffer = new byte[availableBytes]; // Dynamic buffer based on available bytes
-            serialPort.Read(buffer, 0, availableBytes); // Read the available bytes into the buffer
+            if (availableBytes > 0) serialPort.Read(buffer, 0, availableBytes); // Read the available bytes into the buffer
 
             return buffer; // Return the buffer with the bytes that were available
         }
@@ -135,6 +137,7 @@ namespace ImplantController
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                serialPort?.Close();
                 connected = false;
                 return return_values.FAIL;
             }
@@ -294,8 +297,8 @@ namespace ImplantController
                 {
                     using (var writer = new BinaryWriter(ms))
                     {
-                        // Request frame 04-FF. awaitData only returns once at least 29 bytes have
-                        // arrived, so the length-0 check cannot trigger.
+                        // Request frame 04-FF. awaitData gives up after about a second of silence,
+                        // and an empty reply is reported as TIMEOUT.
                         writer.Write((SByte)4);
                         writer.Write((SByte)END_SYMBOL);
                         byte[] combinedBytes = ms.ToArray();

@@ -3,7 +3,9 @@
 // The devices come from the file named by BLE_DEVICES, one line a device: "name hexframe ...".
 // Unset, nothing advertises. Each device has service e9ea0001-... with characteristics
 // e9ea0002..e9ea0009; a write stores its bytes and prints "name uuid <- hex", a read returns
-// them, and enabling Notify sends the line's frames to ValueChanged, one a second, in a loop.
+// them, and enabling Notify sends the line's frames to ValueChanged, one a second, in a loop,
+// until the device is disposed. A device whose name has left the file is out of reach: its
+// writes print "name uuid unreachable" and return Unreachable.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -71,7 +73,7 @@ namespace Windows.Devices.Bluetooth
 {
     public enum BluetoothCacheMode { Cached, Uncached }
 
-    public class BluetoothLEDevice
+    public class BluetoothLEDevice : IDisposable
     {
         private readonly GattDeviceService service;
 
@@ -111,6 +113,9 @@ namespace Windows.Devices.Bluetooth
 
         public Task<GattDeviceServicesResult> GetGattServicesAsync(BluetoothCacheMode cacheMode) =>
             Task.FromResult(new GattDeviceServicesResult { Services = new[] { service } });
+
+        /// <summary>Closes the link: notifications stop.</summary>
+        public void Dispose() => service.Close();
     }
 }
 
@@ -188,6 +193,11 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
 
         public Task<GattCharacteristicsResult> GetCharacteristicsAsync(BluetoothCacheMode cacheMode) =>
             Task.FromResult(new GattCharacteristicsResult { Status = GattCommunicationStatus.Success, Characteristics = characteristics });
+
+        internal void Close()
+        {
+            foreach (var characteristic in characteristics) characteristic.Close();
+        }
     }
 
     public class GattCharacteristic
@@ -224,8 +234,15 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
         public Task<GattReadResult> ReadValueAsync(BluetoothCacheMode cacheMode) =>
             Task.FromResult(new GattReadResult { Value = new ByteBuffer(stored) });
 
+        internal void Close() => notifyTimer?.Dispose();
+
         public Task<GattCommunicationStatus> WriteValueAsync(IBuffer value)
         {
+            if (!BluetoothLEDevice.Lines().Any(l => l.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)[0] == deviceName))
+            {
+                Console.WriteLine($"{deviceName} {Uuid} unreachable");
+                return Task.FromResult(GattCommunicationStatus.Unreachable);
+            }
             stored = ((ByteBuffer)value).Bytes;
             Console.WriteLine($"{deviceName} {Uuid} <- {BitConverter.ToString(stored).Replace("-", "")}");
             return Task.FromResult(GattCommunicationStatus.Success);

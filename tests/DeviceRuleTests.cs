@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Runtime.InteropServices.WindowsRuntime;
 using Xunit;
 
 namespace ImplantController.Tests
@@ -43,6 +45,31 @@ namespace ImplantController.Tests
                     Assert.Equal(uint.MaxValue, device.data[1].resistance);
                     device.disconnect().Wait();
                 });
+        }
+
+        [Fact]
+        public void UsbConnect_ToADeviceThatNeverAnswers_FailsInsteadOfHanging_AndLeavesThePortClosed()
+        {
+            using (SerialDevice.Silent())
+                foreach (Device device in new Device[] { new USBSerialDevice_ImplantHub_V1(), new USBSerialDevice_Multichannel_V2() })
+                {
+                    var connect = System.Threading.Tasks.Task.Run(() => device.connect(SerialDevice.Port));
+                    Assert.True(connect.Wait(10000), device.GetType().Name + " hangs");
+                    Assert.Equal(return_values.FAIL, connect.Result);
+                    Assert.False(device.is_connected());
+                }
+        }
+
+        [Fact]
+        public void CommCharacteristic_ReadOfATooShortValue_GivesZero()
+        {
+            Ui.BleDevices("Implant1");
+            var service = new CommService();
+            Assert.True(service.init(Windows.Devices.Bluetooth.BluetoothLEDevice.FromBluetoothAddressAsync(1).Result, new Guid("e9ea0001-e19b-482d-9293-c7907585fc48")).Result);
+            var characteristic = new CommCharacteristic(service.getCharacteristic("e9ea0008-e19b-482d-9293-c7907585fc48"), null);
+            Assert.Equal(0f, characteristic.read<float>().Result);
+            Assert.Equal(return_values.SUCCESS, characteristic.send(BitConverter.GetBytes(2.5f).AsBuffer()).Result);
+            Assert.Equal(2.5f, characteristic.read<float>().Result);
         }
     }
 }

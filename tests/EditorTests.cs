@@ -19,9 +19,20 @@ namespace ImplantController.Tests
         [Fact]
         public void GroupEditor_LoadsAddsEditsRemovesAndSaves_AndTheMainWindowReloads()
         {
-            File.WriteAllText("Settings\\groups.json", "[{\"name\":\"Group 2\",\"device_array\":[1]}]");
             Ui.Run(() =>
             {
+                // With no groups file yet, or an empty one, the window and the editor open with no groups.
+                foreach (var empty in new[] { false, true })
+                {
+                    File.Delete("Settings/groups.json");
+                    if (empty) File.WriteAllText("Settings/groups.json", "");
+                    Assert.Empty(Ui.Find<ComboBox>(new Form1(), "groupBox").Items);
+                    var blank = new GroupEditor();
+                    blank.Show();
+                    Assert.Empty(Ui.Find<TreeView>(blank, "treeView1").Nodes);
+                }
+
+                File.WriteAllText("Settings\\groups.json", "[{\"name\":\"Group 2\",\"device_array\":[1]}]");
                 var editor = new GroupEditor();
                 editor.Show();
                 var tree = Ui.Find<TreeView>(editor, "treeView1");
@@ -78,11 +89,14 @@ namespace ImplantController.Tests
                 Ui.Answer(() => Item(editor, "child_menu", 0).PerformClick(), " C ");
                 Ui.SetField(editor, "lastHit", tree.Nodes[1].Nodes[1]);
                 Item(editor, "child_menu", 1).PerformClick();
+                // An entry with markup characters saves and reads back.
+                Ui.SetField(editor, "lastHit", tree.Nodes[0]);
+                Ui.Answer(() => Item(editor, "parent_menu", 0).PerformClick(), "<5 µm & \"thin\"");
                 Ui.Click(editor, "button1");
 
                 editor = new ParameterListEditor();
                 editor.Show();
-                Assert.Equal(new[] { "Platform: Planar , Capillary ", "IEM: C " }, Tree(Ui.Find<TreeView>(editor, "treeView1")));
+                Assert.Equal(new[] { "Platform: Planar , Capillary , <5 µm & \"thin\" ", "IEM: C " }, Tree(Ui.Find<TreeView>(editor, "treeView1")));
             });
         }
     }

@@ -86,6 +86,15 @@ namespace ImplantController.Tests
                 Assert.Equal(3.25, current.YValues[0], 3);
                 Assert.Matches(@"^00:00:0\d$", current.AxisLabel);
 
+                // Out of reach, the refused focus write stops the level, and both show FAIL.
+                Ui.BleDevices("Other");
+                output = Ui.Output(() => Ui.Click(form, "sendButton"));
+                Assert.Equal("Send: FAIL", Ui.Find<Label>(form, "statusLabel").Text);
+                Assert.Contains("e9ea0005-e19b-482d-9293-c7907585fc48 unreachable", output);
+                Assert.DoesNotContain("e9ea0003", output);
+                Ui.Click(form, "supermodeButton");
+                Assert.Equal("Supermode: FAIL", Ui.Find<Label>(form, "statusLabel").Text);
+
                 Ui.Click(form, "disconnectButton");
                 Ui.WaitFor(() => Ui.Find<Label>(form, "statusLabel").Text == "Disconnected");
                 int points = form.chart.Series["Voltage0"].Points.Count;

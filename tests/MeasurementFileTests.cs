@@ -43,6 +43,20 @@ namespace ImplantController.Tests
         }
 
         [Fact]
+        public void OpenTxt_WithNoSamplesYet_ShowsThePumpAndAnEmptyChart()
+        {
+            var path = TempFile(".txt", PumpLine + "\nFlow_Voltage 2\n");
+            Ui.Run(() =>
+            {
+                var form = new Form1();
+                form.Show();
+                form.openFile(path);
+                Assert.Empty(form.chart.Series);
+                Assert.Equal("P7", ((PumpData)Ui.Find<PropertyGrid>(form, "pumpGrid").SelectedObject).ID);
+            });
+        }
+
+        [Fact]
         public void OpenJson_ShowsItsPump()
         {
             var pump = PumpData.FromString(PumpLine);
@@ -68,6 +82,25 @@ namespace ImplantController.Tests
             Assert.Equal(data.ToString(), back.ToString());
             Assert.Equal("01:02:05", back.time.ToString());
             Assert.Equal(PumpLine, PumpData.FromString(PumpLine).ToString());
+
+            // A day or more, as text and as JSON.
+            data.time = TimeSpan.FromSeconds(93785);
+            Assert.Equal("26:03:05", CommunicationData.FromString(data.ToString()).time.ToString());
+            var options = new JsonSerializerOptions { Converters = { new CustomTimeSpanConverter() } };
+            Assert.Equal("26:03:05", JsonSerializer.Deserialize<CommunicationData>(JsonSerializer.Serialize(data, options), options).time.ToString());
+
+            // Where the decimal mark is a comma, pump data still reads back as written.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                var pump = PumpData.FromString(PumpLine);
+                Assert.Equal(1.5m, PumpData.FromString(pump.ToString()).PolyConcentration);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

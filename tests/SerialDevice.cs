@@ -18,9 +18,17 @@ namespace ImplantController.Tests
 
         readonly List<Tuple<DateTime, string>> lines = new List<Tuple<DateTime, string>>();
 
-        public SerialDevice(params string[] records)
+        public SerialDevice(params string[] records) : this("-u serial_device.py " + Port + " " + string.Join(" ", records), true) { }
+
+        /// <summary>
+        /// A port that opens but never answers.
+        /// </summary>
+        public static SerialDevice Silent() => new SerialDevice("-u -c \"import os,sys,time,tty; m,s=os.openpty(); tty.setraw(s); " +
+            "os.path.lexists(sys.argv[1]) and os.remove(sys.argv[1]); os.symlink(os.ttyname(s),sys.argv[1]); print('ready',flush=True); time.sleep(600)\" " + Port, true);
+
+        SerialDevice(string arguments, bool python)
         {
-            process = Process.Start(new ProcessStartInfo("python3", "-u serial_device.py " + Port + " " + string.Join(" ", records))
+            process = Process.Start(new ProcessStartInfo("python3", arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
