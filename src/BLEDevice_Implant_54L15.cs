@@ -94,8 +94,8 @@ namespace ImplantController
                         return return_values.FAIL;
                 }
                 // Sent as a four-byte int from BitConverter, 1 for ON and 0 otherwise.
-                var cur = state == supermode_state.ON ? 1 : 0;
-                var buffer = BitConverter.GetBytes(cur).AsBuffer();
+                var supermode = state == supermode_state.ON ? 1 : 0;
+                var buffer = BitConverter.GetBytes(supermode).AsBuffer();
                 if (await supermodeCharacteristic.send(buffer) != return_values.SUCCESS)
                     return return_values.FAIL;
                 return return_values.SUCCESS;

@@ -85,8 +85,8 @@ namespace ImplantController
                 int i = focus == 0 ? 0 : 1;
 
                 // Convert the focus state to bytes and send it
-                IBuffer superModeState = BitConverter.GetBytes(i).AsBuffer();
-                if (await focusCharacteristic.send(superModeState) != return_values.SUCCESS)
+                IBuffer focusState = BitConverter.GetBytes(i).AsBuffer();
+                if (await focusCharacteristic.send(focusState) != return_values.SUCCESS)
                     return return_values.FAIL;
 
                 return return_values.SUCCESS;

@@ -40,8 +40,8 @@ namespace ImplantController
         /// </summary>
         public GattCharacteristic getCharacteristic(String uuid)
         {
-            var serviceUuid = new Guid(uuid);
-            return characteristicList.Characteristics.FirstOrDefault(c => c.Uuid == serviceUuid);
+            var characteristicUuid = new Guid(uuid);
+            return characteristicList.Characteristics.FirstOrDefault(c => c.Uuid == characteristicUuid);
 
         }
     }
