@@ -68,7 +68,7 @@ namespace ImplantController
             // entry changes only on that final assignment.
             var dat = this.data[0];
             // Fraction is in hundredths, e.g. whole 3 and fraction 25 give 3.25.
-            dat.current = BitConverter.ToUInt16(rawCurrent, 0) + BitConverter.ToUInt16(rawCurrentFrac, 0) / 100.0f; ;
+            dat.current = BitConverter.ToUInt16(rawCurrent, 0) + BitConverter.ToUInt16(rawCurrentFrac, 0) / 100.0f;
             dat.voltage = BitConverter.ToUInt16(rawVoltage, 0);
             dat.resistance = BitConverter.ToUInt32(rawResistance, 0);
             Console.WriteLine(String.Format("data len: {0}, full data: {1}", data.Length, BitConverter.ToString(data)));

@@ -54,8 +54,7 @@ namespace ImplantController
                     // Reconnects with the last name passed to connect(); if no connect() has
                     // happened yet, devicename is null and the dictionary lookup throws, which the
                     // catch turns into FAIL.
-                    var connstate = await connect(devicename);
-                    if (connstate == return_values.FAIL)
+                    if (await connect(devicename) == return_values.FAIL)
                         return return_values.FAIL;
                 }
                 // Sent as a 4-byte int from BitConverter, so the byte order follows the host,

@@ -25,8 +25,7 @@ namespace ImplantController
                 var service = result.Services.FirstOrDefault(c => c.Uuid == serviceUid);
                 if (service == null) return false;
 
-                var characteristicsResult = await service.GetCharacteristicsAsync(Windows.Devices.Bluetooth.BluetoothCacheMode.Uncached);
-                characteristicList = characteristicsResult;
+                characteristicList = await service.GetCharacteristicsAsync(Windows.Devices.Bluetooth.BluetoothCacheMode.Uncached);
 
 				return characteristicList.Status == GattCommunicationStatus.Success;
             }

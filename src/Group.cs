@@ -92,7 +92,7 @@ namespace ImplantController
                 {
                     // The first task starts at the time elapsed since startTime. For example, a
                     // start 90 s ago gives 00:01:30.
-                    setTaskTime(task_list.GetFirstUnfinishedTaskIndex(), (DateTime.Now) - (startTime));
+                    setTaskTime(task_list.GetFirstUnfinishedTaskIndex(), DateTime.Now - startTime);
                     // Index 0 is now handled, so the loop begins at 1 and can read task i-1.
                     firstUnfinishedTaskIndex = 1;
                 }
@@ -100,10 +100,10 @@ namespace ImplantController
                 for (int i = firstUnfinishedTaskIndex; i < task_list.Count(); i++)
                 {
                     // Chains each task to the end of the one before it. This relies on endTime
-                    // being set; the cast throws if it is null. Tasks before an unfinished task at
+                    // being set; a null endTime throws. Tasks before an unfinished task at
                     // index k>0 keep their times, and tasks from k onward are chained from the end
                     // of task k-1.
-                    setTaskTime(i, (TimeSpan)task_list.getTaskAt(i-1).endTime);
+                    setTaskTime(i, task_list.getTaskAt(i-1).endTime);
                 }
                 
             }

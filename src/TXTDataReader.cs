@@ -61,7 +61,7 @@ namespace ImplantController
 
                 // The channel count is taken from the last space-separated word on the second
                 // line, so a file with fewer than two lines throws here.
-                int numberOfChannels = int.Parse(lines[1].Split(' ').ToArray().Last()); //this should be the number of lines per chunk of five data points.
+                int numberOfChannels = int.Parse(lines[1].Split(' ').Last()); //this should be the number of lines per chunk of five data points.
 
                 lines = lines.Skip(2).ToArray(); //Skips the pump data and the "Flow_(enum type)" line
 

@@ -72,14 +72,13 @@ namespace ImplantController
         /// getAllTasks returns the live list.
         /// </summary>
         public Task getTaskAt(int index) { //gets task at index or returns null, simartor to this[i] in Matlab
-            if (index < 0 || !(index < tasks.Count))
+            if (index < 0 || index >= tasks.Count)
                 return null;
-            Task t = new Task(tasks[index]);
-            return t;
+            return new Task(tasks[index]);
         }
 
         public int Count() {
-            return tasks.Count();
+            return tasks.Count;
         }
 
         public List<Task> getAllTasks() {

@@ -247,7 +247,7 @@ namespace ImplantController
                     CommunicationData c = data[DataPosition];
                     c.voltage = voltage;
                     // Whole µA plus hundredths from the next byte: 7 and 50 give 7.5.
-                    c.current = (float)uA + ((float)nA / 100);
+                    c.current = uA + (float)nA / 100;
                     c.resistance = (UInt32)resistance;
                     data[DataPosition] = c;
                     DataPosition++;
@@ -259,8 +259,8 @@ namespace ImplantController
                     // FAIL.
                     CommunicationData c = data[DataPosition];
                     c.voltage = 0;
-                    c.current = (float)0;
-                    c.resistance = (UInt32)0;
+                    c.current = 0;
+                    c.resistance = 0;
                     data[DataPosition] = c;
                     DataPosition++;
                 }

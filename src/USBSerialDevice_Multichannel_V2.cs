@@ -264,7 +264,7 @@ namespace ImplantController
                     CommunicationData c = data[DataPosition];
                     c.voltage = voltage;
                     // The fraction byte is divided by 100: uA=3 and nA=25 gives 3.25.
-                    c.current = (float)uA + ((float)nA / 100);
+                    c.current = uA + (float)nA / 100;
                     c.resistance = (UInt32)resistance;
                     data[DataPosition] = c;
                     DataPosition++;
@@ -276,8 +276,8 @@ namespace ImplantController
                     // than left stale. Indexing past data here is not caught.
                     CommunicationData c = data[DataPosition];
                     c.voltage = 0;
-                    c.current = (float)0;
-                    c.resistance = (UInt32)0;
+                    c.current = 0;
+                    c.resistance = 0;
                     data[DataPosition] = c;
                     DataPosition++;
                 }

@@ -29,7 +29,7 @@ namespace ImplantController.Forms
             }
             else
             {
-                if (!(CallerForm != null))
+                if (CallerForm == null)
                 {
                     return;
                 }
@@ -64,9 +64,6 @@ namespace ImplantController.Forms
                         double current = CallerForm.device.data[int.Parse(channel)].current;
                         int voltage = CallerForm.device.data[int.Parse(channel)].voltage;
                         UInt32 resistance = CallerForm.device.data[int.Parse(channel)].resistance;
-                        // This value is never displayed, and the impedance column shows resistance
-                        // instead.
-                        double impedance = (voltage != 0) ? (voltage / current) : 0;
 
                         dataGridView1.Rows.Add(
                             int.Parse(channel) + 1,
