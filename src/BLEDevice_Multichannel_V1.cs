@@ -79,9 +79,9 @@ namespace ImplantController
         {
             try
             {
-                // Any focus value other than the zeroth enum member is sent as 1, so only two
-                // focus states reach the device.
-                int i = focus == 0 ? 0 : 1;
+                // Any focus value other than CURRENT is sent as 1, so only two focus states reach
+                // the device.
+                int i = focus == focus_type.CURRENT ? 0 : 1;
 
                 // Convert the focus state to bytes and send it
                 IBuffer focusState = BitConverter.GetBytes(i).AsBuffer();

@@ -85,10 +85,10 @@ namespace ImplantController.Forms
 
         void setupViewer()
         {
-            // 3. Clear any existing columns
+            // Clear any existing columns
             dataGridView1.Columns.Clear();
 
-            // 4. Define columns: name, header text
+            // Define columns: name, header text
             dataGridView1.Columns.Add("Channel", "Channel");
             dataGridView1.Columns.Add("Voltage (mV)", "Voltage (mV)");
             dataGridView1.Columns.Add("Current (nA)", "Current (nA)");
