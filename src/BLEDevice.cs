@@ -108,8 +108,6 @@ namespace ImplantController
                     if (buffer == null) return 0;
                     byte[] data = new byte[buffer.Length];
                     DataReader.FromBuffer(buffer).ReadBytes(data);
-                    string s = "";
-                    foreach (byte x in data) s += x + " ";
                     // ToUInt32 reads the first four bytes as little-endian. For example, 10 27 00
                     // 00 gives 10000. A shorter value throws ArgumentException.
                     resistance = BitConverter.ToUInt32(data, 0);
@@ -121,8 +119,6 @@ namespace ImplantController
                     if (buffer == null) return 0;
                     byte[] data = new byte[buffer.Length];
                     DataReader.FromBuffer(buffer).ReadBytes(data);
-                    string s = "";
-                    foreach (byte x in data) s += x + " ";
                     // Only the first two bytes are used, as little-endian. For example, 2C 01
                     // gives 300, and any further bytes are ignored.
                     outval = BitConverter.ToUInt16(data, 0);
@@ -135,8 +131,6 @@ namespace ImplantController
                     {
                         byte[] data = new byte[buffer.Length];
                         DataReader.FromBuffer(buffer).ReadBytes(data);
-                        string s = "";
-                        foreach (byte x in data) s += x + " ";
                         // Decoded as an unsigned 16-bit value, so the range is 0 to 65535 even
                         // though write() sends four signed bytes. For example, writing 300 and
                         // reading it back gives 2C 01, which is 300.
@@ -151,8 +145,6 @@ namespace ImplantController
                     {
                         byte[] data = new byte[buffer.Length];
                         DataReader.FromBuffer(buffer).ReadBytes(data);
-                        string s = "";
-                        foreach (byte x in data) s += x + " ";
                         // ToUInt64 reads the first eight bytes as little-endian, so the
                         // characteristic must return at least eight bytes or BitConverter throws.
                         // The cast to int keeps only the low 32 bits, so a reading of
@@ -169,8 +161,6 @@ namespace ImplantController
                     {
                         byte[] data = new byte[buffer.Length];
                         DataReader.FromBuffer(buffer).ReadBytes(data);
-                        string s = "";
-                        foreach (byte x in data) s += x + " ";
                         // ToBoolean treats any nonzero first byte as true, so 01 00 00 00 from
                         // write_focus(1) reads back as true and 00 reads back as false.
                         focus = BitConverter.ToBoolean(data, 0);
@@ -183,8 +173,6 @@ namespace ImplantController
                     if (buffer == null) return 0;
                     byte[] data = new byte[buffer.Length];
                     DataReader.FromBuffer(buffer).ReadBytes(data);
-                    string s = "";
-                    foreach (byte x in data) s += x + " ";
                     value_sign = BitConverter.ToBoolean(data, 0);
                 }
                 else if (selector == "voltage")
@@ -194,8 +182,6 @@ namespace ImplantController
                     if (buffer == null) return 0;
                     byte[] data = new byte[buffer.Length];
                     DataReader.FromBuffer(buffer).ReadBytes(data);
-                    string s = "";
-                    foreach (byte x in data) s += x + " ";
                     // The first two bytes are read as a signed little-endian value, so FF FF gives
                     // -1 rather than 65535.
                     device_voltage = BitConverter.ToInt16(data, 0);
@@ -222,8 +208,6 @@ namespace ImplantController
             // returns 0.
             if (device != null)
             {
-                DataWriter dataWriter = new DataWriter();
-                dataWriter.WriteInt32(x);
                 // BitConverter gives the four bytes of x in machine order, which is little-endian
                 // on Windows x86/x64. For example, 300 is sent as 2C 01 00 00. The implant must
                 // decode the value with the same width and order.
@@ -236,8 +220,6 @@ namespace ImplantController
         {
             if (device != null)
             {
-                DataWriter dataWriter = new DataWriter();
-                dataWriter.WriteInt32(x);
                 IBuffer toWrite = BitConverter.GetBytes(x).AsBuffer();
                 await deviceSelectorCharacteristic.WriteValueAsync(toWrite);
             }
@@ -247,8 +229,6 @@ namespace ImplantController
         {
             if (device != null)
             {
-                DataWriter dataWriter = new DataWriter();
-                dataWriter.WriteInt32(x);
                 IBuffer toWrite = BitConverter.GetBytes(x).AsBuffer();
                 await focusCharacteristic.WriteValueAsync(toWrite);
             }
@@ -258,8 +238,6 @@ namespace ImplantController
         {
             if (device != null)
             {
-                DataWriter dataWriter = new DataWriter();
-                dataWriter.WriteInt32(x);
                 IBuffer toWrite = BitConverter.GetBytes(x).AsBuffer();
                 await signCharacteristic.WriteValueAsync(toWrite);
             }
@@ -274,16 +252,12 @@ namespace ImplantController
         {
             // Skipped when no device is connected, as the other writes are.
             if (device == null) return;
-            DataWriter dataWriter = new DataWriter();
-            dataWriter.WriteInt32(x);
             IBuffer toWrite = BitConverter.GetBytes(x).AsBuffer();
             await schedulerCharacteristic.WriteValueAsync(toWrite);
             // This pauses 200 ms between the two writes so the implant handles x before y arrives.
             // Thread.Sleep blocks the calling thread for that time, which is the UI thread when
             // called from a form event.
             Thread.Sleep(200);
-            dataWriter = new DataWriter();
-            dataWriter.WriteInt32(y);
             toWrite = BitConverter.GetBytes(y).AsBuffer();
             await schedulerCharacteristic.WriteValueAsync(toWrite);
         }
