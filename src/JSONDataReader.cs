@@ -60,8 +60,8 @@ namespace ImplantController
                 {
                     string commJson = string.Join(Environment.NewLine, lines.Skip(i).Take(9));
                     Console.WriteLine(commJson);
-                    var csvData = JsonSerializer.Deserialize<CommunicationData>(commJson, comSerializeOptions);
-                    data.Add(csvData);
+                    var commData = JsonSerializer.Deserialize<CommunicationData>(commJson, comSerializeOptions);
+                    data.Add(commData);
                 }
             }catch ( Exception ex) {
                 System.Windows.Forms.MessageBox.Show("Unable to read out data. The data might be saved in an old format.");

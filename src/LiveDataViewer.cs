@@ -29,7 +29,7 @@ namespace ImplantController
             int ms_GridWidth = 0;
             foreach (DataGridViewColumn dc in dg.Columns)
                 if (dc.Visible) ms_GridWidth += dc.Width;
-            return ms_GridWidth += 20;
+            return ms_GridWidth + 20;
 		}
 
         public LiveDataViewer(Form1 frm)
@@ -61,7 +61,7 @@ namespace ImplantController
                 double current = current_val.Tables[0].Rows[current_val.Tables[0].Rows.Count - 1].Field<double>(1);
 
                 //By default assume a pump resistance of 9 MOhm.
-                float devide_resistance = 9000000f; //9 MOhm.
+                float device_resistance = 9000000f; //9 MOhm.
 
                 //Check if a value for one exist in the dictionary.
                 if (this.my_original_form.dropResistances.ContainsKey(this.my_original_form.deviceList[this.my_original_form.combo_selected].Name))
@@ -74,7 +74,7 @@ namespace ImplantController
                     var pump_val1 = this.my_original_form.dropResistances[this.my_original_form.deviceList[this.my_original_form.combo_selected].Name][loop, polarity_int + 1];
 
                     //...and add them together (total resistance)
-                    devide_resistance = pump_val + pump_val1;
+                    device_resistance = pump_val + pump_val1;
                 }
 
                 //Calculate the octostat voltage here.
@@ -86,7 +86,7 @@ namespace ImplantController
                     // multiplies back by the current, giving the voltage across the remaining
                     // resistance in mV. For example 100 mV at 10 nA is 10 MOhm, minus 9 MOhm
                     // leaves 1 MOhm, giving 10 mV.
-                    voltageFromOctostat = (int)(current / 1000000000 * (voltage / 1000 / (current / 1000000000) - devide_resistance) * 1000);
+                    voltageFromOctostat = (int)(current / 1000000000 * (voltage / 1000 / (current / 1000000000) - device_resistance) * 1000);
 
                     //Make sure that the value falls inside the 32bit Int format.
                     if (voltageFromOctostat < Int32.MinValue + 100 || voltageFromOctostat > Int32.MaxValue - 100) voltageFromOctostat = (int) voltage;
@@ -98,7 +98,7 @@ namespace ImplantController
                 }
 
                 //Object to write to the single row.
-                object[] rowValues = { (loop + 1).ToString(), voltage.ToString(), current.ToString(), ((voltage / 1000 / (current / 1000000000) - devide_resistance) / 1000000).ToString(), voltageFromOctostat.ToString() };
+                object[] rowValues = { (loop + 1).ToString(), voltage.ToString(), current.ToString(), ((voltage / 1000 / (current / 1000000000) - device_resistance) / 1000000).ToString(), voltageFromOctostat.ToString() };
                 dataTable.Rows.Add(rowValues);
             }
 

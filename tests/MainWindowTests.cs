@@ -6,7 +6,8 @@ using Xunit;
 namespace ImplantController.Tests
 {
     /// <summary>
-    /// The device jobs, done from the main window as a user does them, through the stand-ins.
+    /// Scanning, connecting, sending, reading and disconnecting each device type, done from the
+    /// main window as a user does them, through the stand-ins.
     /// </summary>
     public class MainWindowTests
     {
